@@ -128,6 +128,25 @@ namespace SampleExplorer
                 }
                 return dList;
             }
+            private string[] _getKeyDirs(RegistryKey key)
+            {
+                // Each subkey of an AssemblyFolders key holds a folder as its default value.
+                List<string> dirs = new List<string>();
+                foreach (string name in key.GetSubKeyNames())
+                {
+                    RegistryKey subKey = key.OpenSubKey(name);
+                    if (subKey != null)
+                    {
+                        string dir = subKey.GetValue("") as string;
+                        subKey.Close();
+                        if (dir != null && dir.Length > 0)
+                        {
+                            dirs.Add(dir);
+                        }
+                    }
+                }
+                return dirs.ToArray();
+            }
             private string[] GetMultipleKeyDirectories(string[] versionKeys)
             {
                 List<string> dirs = new List<string>();
@@ -192,9 +211,9 @@ namespace SampleExplorer
                 }
                 set
                 {
-                    // Clearing the cached folder lists here means they are only read again by a
-                    // new instance, since _init runs only in the constructors.
+                    // The cached folder lists are cleared and read again.
                     vs70 = vs71 = vs80 = vs100 = null;
+                    _init();
                     _fileFilter = value;
                 }
             }
@@ -548,7 +567,7 @@ namespace SampleExplorer
 
             private bool _resolvingReferences(AssemblyByProxy asmByProxy, string vsRev)
             {
-                bool added = false;
+                int startCount = localAssemblyList.Count;
                 // The values are copied first because the loop adds entries to localAssemblyList,
                 // which would break enumeration of the live collection.
                 object[] keys = new object[localAssemblyList.Values.Count];
@@ -593,10 +612,6 @@ namespace SampleExplorer
                                             newInfo.Path = GetAssemblyPath(newInfo.Name, vsRev);
                                             localAssemblyList.Add(uName, newInfo);
                                             globalAssemblyList.Add(uName, newInfo);
-                                            // Only assemblies new to the global cache count as
-                                            // progress, which ends the repeat loop in GetSources
-                                            // once no new references turn up.
-                                            added = true;
                                         }
                                     }
                                 }
@@ -621,7 +636,9 @@ namespace SampleExplorer
                         }
                     }
                 }
-                return added;
+                // Any growth of the list counts as progress, cached assemblies included, so the
+                // repeat loop in GetSources ends once no new references turn up.
+                return localAssemblyList.Count > startCount;
             }
 
             public void GetSources(string vsRev)
@@ -813,15 +830,20 @@ namespace SampleExplorer
                     {
                         //No VS2003, check for VS2002
                         _devenv = Environment.GetEnvironmentVariable("VSCOMNTOOLS");
-                        // The 2002 variable may be quoted, so quotes are trimmed; this throws if
-                        // the variable is missing.
-                        _devenv = _devenv.Trim("\"".ToCharArray());
+                        // The 2002 variable may be quoted, so quotes are trimmed when it is set.
+                        if (_devenv != null)
+                        {
+                            _devenv = _devenv.Trim("\"".ToCharArray());
+                        }
                     }
                 }
                 else if (_vs70)
                 {
                     _devenv = Environment.GetEnvironmentVariable("VSCOMNTOOLS");
-                    _devenv = _devenv.Trim("\"".ToCharArray());
+                    if (_devenv != null)
+                    {
+                        _devenv = _devenv.Trim("\"".ToCharArray());
+                    }
                 }
                 else if (_vs71)
                 {
@@ -1121,7 +1143,7 @@ namespace SampleExplorer
                     }
                 }
 
-                string imgpath = dirpath + "\\screenshot.png";
+                string imgpath = Path.Combine(dirpath, "screenshot.png");
                 //--------------------------------------------------------
                 if (File.Exists(imgpath))
                 {
@@ -1310,7 +1332,7 @@ namespace SampleExplorer
             {
                 // The window title uses the last folder name, e.g. C:\Samples\Grid gives "Samples
                 // of Grid".
-                _form.Text = "Samples of " + defaultPath.Substring(defaultPath.LastIndexOf('\\') + 1);
+                _form.Text = "Samples of " + defaultPath.Substring(defaultPath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             }
         }
         //--------------------------------------------------------------------------------
