@@ -16,8 +16,8 @@ using C1.Win.C1SuperTooltip;
 namespace SampleExplorer
 {
     /// <summary>
-    /// SampeLoader class is used to find the sample files in a given folder
-    /// and load the respective infomation to the MainForm.
+    /// SampleLoader class is used to find the sample files in a given folder
+    /// and load the respective information to the MainForm.
     /// </summary>
     partial class SampleLoader
     {
@@ -153,14 +153,14 @@ namespace SampleExplorer
                 // The placeholder is replaced by each framework version key, e.g. "v4.0" gives
                 // SOFTWARE\Microsoft\.NETFramework\v4.0\AssemblyFoldersEx.
                 string regFolderTempl = "SOFTWARE\\Microsoft\\.NETFramework\\!!keyval!!\\AssemblyFoldersEx";
-                string[] part1;
+                string[] keyDirs;
 
                 foreach (string nextKey in versionKeys)
                 {
-                    part1 = GetKeyDirectories(regFolderTempl.Replace("!!keyval!!", nextKey));
-                    if (part1 != null && part1.Length > 0)
+                    keyDirs = GetKeyDirectories(regFolderTempl.Replace("!!keyval!!", nextKey));
+                    if (keyDirs != null && keyDirs.Length > 0)
                     {
-                        foreach (string path in part1)
+                        foreach (string path in keyDirs)
                         {
                             if(!dirs.Contains(path))
                             {
@@ -339,11 +339,11 @@ namespace SampleExplorer
                 if (pathTable.Count > 0)
                 {
                    asmdata asmData = null;
-                    foreach (asmdata path in pathTable.Values)
+                    foreach (asmdata candidate in pathTable.Values)
                     {
-                        if (asmData == null || path.IsGreater(asmData))
+                        if (asmData == null || candidate.IsGreater(asmData))
                         {
-                            asmData = path;
+                            asmData = candidate;
                         }
                     }
                     if(asmData != null)
@@ -570,15 +570,15 @@ namespace SampleExplorer
                 int startCount = localAssemblyList.Count;
                 // The values are copied first because the loop adds entries to localAssemblyList,
                 // which would break enumeration of the live collection.
-                object[] keys = new object[localAssemblyList.Values.Count];
-                localAssemblyList.Values.CopyTo(keys, 0);
+                object[] values = new object[localAssemblyList.Values.Count];
+                localAssemblyList.Values.CopyTo(values, 0);
                 c1AssemblyInfo valObj;
                 string valStr;
                 string[] parts;
                 string[] upperParts;
                 c1AssemblyInfo newInfo;
                 string uName;
-                foreach (object val in keys)
+                foreach (object val in values)
                 {
                     valObj = val as c1AssemblyInfo;
                     if (valObj != null)
