@@ -7,11 +7,8 @@ using System.Data;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Resources;
-using System.Drawing.Drawing2D;
 using System.Xml;
 using Microsoft.Win32;
-using C1.Win.C1SuperTooltip;
 
 namespace SampleExplorer
 {
