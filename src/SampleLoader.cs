@@ -451,6 +451,7 @@ namespace SampleExplorer
                                 }
                             }
                         }
+                        reader.Close();
                     }
                 }
             }
@@ -1500,6 +1501,10 @@ namespace SampleExplorer
                 }
                 if (checkVB)
                 {
+                    if (checkCS)
+                    {
+                        language += "/";
+                    }
                     language += "VB.NET";
                     rows[0]["VB"] = checkVB;    // true
                     rows[0]["VBProjFile"] = vbpath;
